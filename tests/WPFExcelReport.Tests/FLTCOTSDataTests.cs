@@ -33,6 +33,16 @@ namespace WPFExcelReport.Tests
             return ds;
         }
 
+        //the row FLTCOTS fills from txtORDER
+        private static DataRow OrderRow(string strOrder)
+        {
+            DataTable tableUI = new DataTable("UIData");
+            tableUI.Columns.Add("ORDER", typeof(string));
+            DataRow dwUI = tableUI.NewRow();
+            dwUI["ORDER"] = strOrder;
+            return dwUI;
+        }
+
         private static DataSet VKPOSAnswer()
         {
             DataSet ds = Answer("VKPAUFLFD", "VKPAUFPOS", "REMARK", "VAFPART", "VAFPVAR", "VAFFFARBE");
@@ -53,12 +63,7 @@ namespace WPFExcelReport.Tests
             DataSet remark2 = Answer("FPOS", "TXTKTEXT");
             remark2.Tables[0].Rows.Add("002", AsStored("蓝色"));
             proxy.Answers.Enqueue(remark2);
-            DataTable tableUI = new DataTable("UIData");
-            tableUI.Columns.Add("ORDER", typeof(string));
-            DataRow dwUI = tableUI.NewRow();
-            dwUI["ORDER"] = "12'3456";
-
-            DataSet result = NewData(proxy).BuildFLTCOTSData(dwUI);
+            DataSet result = NewData(proxy).BuildFLTCOTSData(OrderRow("12'3456"));
 
             DataTable vkpos = result.Tables["VKPOS"];
             Assert.Equal(2, vkpos.Rows.Count);
@@ -97,15 +102,11 @@ namespace WPFExcelReport.Tests
             StringWriter log = new StringWriter();
             TextWriterTraceListener listener = new TextWriterTraceListener(log);
             Trace.Listeners.Add(listener);
-            DataTable tableUI = new DataTable("UIData");
-            tableUI.Columns.Add("ORDER", typeof(string));
-            DataRow dwUI = tableUI.NewRow();
-            dwUI["ORDER"] = "123456";
 
             DataSet result;
             try
             {
-                result = NewData(proxy).BuildFLTCOTSData(dwUI);
+                result = NewData(proxy).BuildFLTCOTSData(OrderRow("123456"));
             }
             finally
             {
