@@ -17,12 +17,12 @@ namespace WPFExcelReport
         public FLTCOTSData(Dictionary<String, Object> DicGlobalPara) : base(DicGlobalPara) { } 
                 
         //VKPOS
-        public DataSet GetVKPOS(DataRow dwABPOS)
+        public DataSet GetVKPOS(DataRow dwUI)
         {
             DataSet ds = new DataSet();
             DataSet dsReturn = new DataSet();
             String tabName1 = "VKPOS";
-            String orderpart = dwABPOS["ORDER"].ToString().Trim().Replace("'", "''");
+            String orderpart = dwUI["ORDER"].ToString().Trim().Replace("'", "''");
 
             try
             {
@@ -40,9 +40,9 @@ namespace WPFExcelReport
                 if (ds.Tables.Count > 0)
                 {
                     ds.Tables[0].TableName = tabName1;
-                    foreach (DataRow dwUI in ds.Tables[tabName1].Rows)
+                    foreach (DataRow dwVKPOS in ds.Tables[tabName1].Rows)
                     {
-                        GetREMARK(dwUI);
+                        GetREMARK(dwVKPOS);
                     }
                 }
                 dsReturn.Merge(ds);
@@ -55,18 +55,18 @@ namespace WPFExcelReport
         }
 
         //ABPOS
-        public DataSet GetABPOS(DataRow dwABPOS)
+        public DataSet GetABPOS(DataRow dwVKPOS)
         {
             DataSet ds = new DataSet();
             DataSet dsReturn = new DataSet();
             String tabName1 = "ABPOS";
 
-            String orderpart = dwABPOS["VKPAUFLFD"].ToString().Trim().Replace("'", "''");
-            String strART = dwABPOS["VAFPART"].ToString().Replace("'", "''");
-            String strVAR = dwABPOS["VAFPVAR"].ToString().Replace("'", "''");
-            String strFARBE = dwABPOS["VAFFFARBE"].ToString().Replace("'", "''");
+            String orderpart = dwVKPOS["VKPAUFLFD"].ToString().Trim().Replace("'", "''");
+            String strART = dwVKPOS["VAFPART"].ToString().Replace("'", "''");
+            String strVAR = dwVKPOS["VAFPVAR"].ToString().Replace("'", "''");
+            String strFARBE = dwVKPOS["VAFFFARBE"].ToString().Replace("'", "''");
 
-            byte[] byseach;
+            byte[] byText;
             String str;
 
             try
@@ -245,12 +245,12 @@ namespace WPFExcelReport
                 if (ds.Tables.Count > 0)
                 {
                     ds.Tables[0].TableName = tabName1;
-                    foreach (DataRow dwABPOS1 in ds.Tables[tabName1].Rows)
+                    foreach (DataRow dwABPOS in ds.Tables[tabName1].Rows)
                     {
                         //SUPPLIER
-                        byseach = System.Text.Encoding.GetEncoding("ISO-8859-1").GetBytes(dwABPOS1["SUPPLIER"].ToString().Trim());
-                        str = System.Text.Encoding.GetEncoding("gb2312").GetString(byseach);
-                        dwABPOS1["SUPPLIER"] = str;
+                        byText = System.Text.Encoding.GetEncoding("ISO-8859-1").GetBytes(dwABPOS["SUPPLIER"].ToString().Trim());
+                        str = System.Text.Encoding.GetEncoding("gb2312").GetString(byText);
+                        dwABPOS["SUPPLIER"] = str;
                     }
                 }
                 dsReturn.Merge(ds);
@@ -264,18 +264,17 @@ namespace WPFExcelReport
 
         //REMARK From TXTIND
         //TXTKON
-        public DataSet GetREMARK(DataRow dwUI)
+        public DataSet GetREMARK(DataRow dwVKPOS)
         {
             String tabName1 = "REMARK"; 
             DataSet dsReturn = new DataSet();
             DataSet ds = new DataSet();
             DataTable table = null ;
-            String strAUFLFD = dwUI["VKPAUFLFD"].ToString().Replace("'", "''");
-            String strAUFPOS = dwUI["VKPAUFPOS"].ToString().Replace("'", "''");
+            String strAUFLFD = dwVKPOS["VKPAUFLFD"].ToString().Replace("'", "''");
+            String strAUFPOS = dwVKPOS["VKPAUFPOS"].ToString().Replace("'", "''");
 
-            byte[] byseach;
+            byte[] byText;
             String str;
-            String strAPARAM;
 
             try
             {
@@ -293,16 +292,14 @@ namespace WPFExcelReport
                 {
                     ds.Tables[0].TableName = tabName1;
                     table = ds.Tables[0];
-                    table.TableName = tabName1;
-                    String strCCCCCC = "";
-                    foreach (DataRow dwUI1 in table.Rows)
+                    String strREMARK = "";
+                    foreach (DataRow dwREMARK in table.Rows)
                     {
-                        strAPARAM = "TXTKTEXT";
-                        byseach = System.Text.Encoding.GetEncoding("ISO-8859-1").GetBytes(dwUI1[strAPARAM].ToString().Trim());
-                        str = System.Text.Encoding.GetEncoding("gb2312").GetString(byseach);
-                        strCCCCCC =strCCCCCC+ str+ System.Environment.NewLine;
+                        byText = System.Text.Encoding.GetEncoding("ISO-8859-1").GetBytes(dwREMARK["TXTKTEXT"].ToString().Trim());
+                        str = System.Text.Encoding.GetEncoding("gb2312").GetString(byText);
+                        strREMARK =strREMARK+ str+ System.Environment.NewLine;
                     }
-                    dwUI["REMARK"] = strCCCCCC;
+                    dwVKPOS["REMARK"] = strREMARK;
                 }
                 dsReturn.Merge(ds);
             }
