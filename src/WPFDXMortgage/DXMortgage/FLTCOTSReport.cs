@@ -36,15 +36,15 @@ namespace WPFExcelReport
             
         }
 
-        public void FillInWARPYARN(DataSet setSoruce)
+        public void FillInWARPYARN(DataSet setSource)
         { 
             try
             {  //先填写表头信息
                 
                 int RowNum = 4;
                 int RowNumT = 64;
-                DataTable tabProductInfo = setSoruce.Tables["WARPYARN"];                
-                foreach (DataRow dwLocal in tabProductInfo.Rows)
+                DataTable tabWARPYARN = setSource.Tables["WARPYARN"];                
+                foreach (DataRow dwLocal in tabWARPYARN.Rows)
                 {
                     exAgent.SetCellValue(2, 6, dwLocal["ARTICLE"].ToString(),false);
                     exAgent.SetCellValue(RowNum, 1, dwLocal["BAGGFARBE"].ToString(), false);
@@ -66,14 +66,14 @@ namespace WPFExcelReport
         
         }
 
-        public void FillInWEFTYARN(DataSet setSoruce)
+        public void FillInWEFTYARN(DataSet setSource)
         {
             try
             {  //先填写表头信息
                 
                 int RowNum = 4;
-                DataTable tabProductInfo = setSoruce.Tables["WEFTYARN"];
-                foreach (DataRow dwLocal in tabProductInfo.Rows)
+                DataTable tabWEFTYARN = setSource.Tables["WEFTYARN"];
+                foreach (DataRow dwLocal in tabWEFTYARN.Rows)
                 {
                     exAgent.SetCellValue(2, 5, dwLocal["ARTICLE"].ToString(), false);
                     exAgent.SetCellValue(2, 15, dwLocal["WAFMUDESS"].ToString(), false);
