@@ -107,8 +107,8 @@ namespace WPFExcelReport
             setUI.Clear();
             setUI.AcceptChanges();
 
-                  string strREP_NR = txtORDER.Text.Trim();
-                dwUI["ORDER"] = strREP_NR;
+                  string strORDER = txtORDER.Text.Trim();
+                dwUI["ORDER"] = strORDER;
                 
             setLocal = m_Data.BuildFLTCOTSData(dwUI);
 
@@ -160,7 +160,7 @@ namespace WPFExcelReport
             
         }
 
-        private void txtART_KeyUp(object sender, KeyEventArgs e)
+        private void txtORDER_KeyUp(object sender, KeyEventArgs e)
         {
             if (e.Key != Key.Return)
                 return;
